@@ -90,8 +90,8 @@ class Plugin : BaseUnityPlugin
     }
 
     /// <summary>
-    /// Replaces the original check completely: orig is never called. Unconscious players, and all
-    /// players when the option is off, always get false.
+    /// Replaces the original check while the option is on: orig is not called, and unconscious
+    /// players get false. With the option off, the original check answers.
     /// </summary>
     public static bool SaintTongueCheckHook(On.Player.orig_SaintTongueCheck orig, Player self)
     {
@@ -100,7 +100,7 @@ class Plugin : BaseUnityPlugin
             if (self.SlugCatClass != MoreSlugcatsEnums.SlugcatStatsName.Spear && self.tongue.mode == Player.Tongue.Mode.Retracted && self.bodyMode != Player.BodyModeIndex.CorridorClimb && !self.corridorDrop && self.bodyMode != Player.BodyModeIndex.ClimbIntoShortCut && self.bodyMode != Player.BodyModeIndex.WallClimb && self.bodyMode != Player.BodyModeIndex.Swimming && self.animation != Player.AnimationIndex.VineGrab && self.animation != Player.AnimationIndex.ZeroGPoleGrab)
                 return !self.monkAscension;
         }
-        return false;
+        return !Options.isEnabled.Value && orig.Invoke(self);
     }
 
     public static void InitiateSpritesIL(ILContext il)
