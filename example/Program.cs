@@ -15,7 +15,7 @@ foreach (UIelement item in options.Tabs[0].items)
 {
     if (item is OpCheckBox checkBox)
     {
-        checkBox.cfgEntry.Value &= !args.Contains("off");
+        checkBox.cfgEntry.Value = !args.Contains("off");
         Console.WriteLine($"checkbox {checkBox.cfgEntry.key}: {checkBox.cfgEntry.Value}");
     }
     else
