@@ -206,7 +206,7 @@ class Plugin : BaseUnityPlugin
                     // Width runs from 0.2 to 1.8. At the ends sin(f*pi) is 0, giving 0.2 + 1.6 * 1
                     // = 1.8. Towards the middle it moves to the stretch value: with num = 0.5 at f
                     // = 0.5, the width is 0.2 + 0.8 = 1.0.
-                    float num3 = 0.2f + 1.6f * Mathf.Lerp(1f, num, Mathf.Pow(Mathf.Sin(f * 3.1415927f), 0.7f));
+                    float num3 = 0.2f + 1.6f * Mathf.Lerp(1f, num, Mathf.Pow(Mathf.Abs(Mathf.Sin(f * 3.1415927f)), 0.7f));
                     Vector2 a = vector - normalized * num3;
                     Vector2 b = vector2 + normalized * num3;
                     float num4 = Mathf.Sqrt(Mathf.Pow(a.x - b.x, 2f) + Mathf.Pow(a.y - b.y, 2f));
@@ -235,8 +235,9 @@ class Plugin : BaseUnityPlugin
                 }
             }
         }
-        catch (Exception)
+        catch (Exception error)
         {
+            Logger.LogError(error);
             return;
         }
     }
@@ -293,8 +294,9 @@ class Plugin : BaseUnityPlugin
                 self.ropeSegments[num6].claimedForBend = false;
             }
         }
-        catch (Exception)
+        catch (Exception error)
         {
+            Logger.LogError(error);
             return;
         }
     }

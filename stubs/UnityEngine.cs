@@ -39,6 +39,8 @@ public static class Mathf
 {
     public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
 
+    public static float Abs(float f) => MathF.Abs(f);
+
     public static float Pow(float f, float p) => MathF.Pow(f, p);
 
     public static float Sin(float f) => MathF.Sin(f);

@@ -181,6 +181,7 @@ public class PluginTests
         Assert.True(mesh.isVisible);
         AssertNear(graphics.ropeSegments[0].pos - camPos, (mesh.vertices[0] + mesh.vertices[1]) * 0.5f, 1.01f);
         AssertNear(new Vector2(sLeaser.sprites[9].x, sLeaser.sprites[9].y), (mesh.vertices[70] + mesh.vertices[71]) * 0.5f);
+        AssertNear(new Vector2(sLeaser.sprites[9].x, sLeaser.sprites[9].y), (mesh.vertices[74] + mesh.vertices[75]) * 0.5f);
         player.tongue.mode = Player.Tongue.Mode.Retracted;
         graphics.DrawSprites(sLeaser, new RoomCamera(), 1f, camPos);
         Assert.False(mesh.isVisible);
