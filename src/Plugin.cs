@@ -190,38 +190,38 @@ class Plugin : BaseUnityPlugin
         {
             if (Options.isEnabled.Value && self.player.room != null && self.player.SlugCatClass != MoreSlugcatsEnums.SlugcatStatsName.Saint && self.player.SlugCatClass != MoreSlugcatsEnums.SlugcatStatsName.Spear)
             {
-                Vector2 vector = Vector2.Lerp(self.drawPositions[0, 1], self.drawPositions[0, 0], timeStacker);
-                Vector2 vector2 = Vector2.Lerp(self.drawPositions[1, 1], self.drawPositions[1, 0], timeStacker);
-                float num = Mathf.Lerp(self.lastStretch, self.stretch, timeStacker);
-                vector = Vector2.Lerp(self.ropeSegments[0].lastPos, self.ropeSegments[0].pos, timeStacker);
-                vector += Custom.DirVec(Vector2.Lerp(self.ropeSegments[1].lastPos, self.ropeSegments[1].pos, timeStacker), vector) * 1f;
-                float num2 = 0f;
+                Vector2 start = Vector2.Lerp(self.drawPositions[0, 1], self.drawPositions[0, 0], timeStacker);
+                Vector2 end = Vector2.Lerp(self.drawPositions[1, 1], self.drawPositions[1, 0], timeStacker);
+                float stretch = Mathf.Lerp(self.lastStretch, self.stretch, timeStacker);
+                start = Vector2.Lerp(self.ropeSegments[0].lastPos, self.ropeSegments[0].pos, timeStacker);
+                start += Custom.DirVec(Vector2.Lerp(self.ropeSegments[1].lastPos, self.ropeSegments[1].pos, timeStacker), start) * 1f;
+                float length = 0f;
                 for (int i = 1; i < self.ropeSegments.Length; i++)
                 {
                     float f = i / (float)(self.ropeSegments.Length - 1);
                     // The last two segments snap to sprite 9's position plus camPos, so the
                     // tongue's base meets that body sprite instead of trailing the physics rope.
-                    vector2 = ((i >= self.ropeSegments.Length - 2) ? new Vector2(sLeaser.sprites[9].x + camPos.x, sLeaser.sprites[9].y + camPos.y) : Vector2.Lerp(self.ropeSegments[i].lastPos, self.ropeSegments[i].pos, timeStacker));
-                    Vector2 normalized = Custom.PerpendicularVector((vector - vector2).normalized);
+                    end = ((i >= self.ropeSegments.Length - 2) ? new Vector2(sLeaser.sprites[9].x + camPos.x, sLeaser.sprites[9].y + camPos.y) : Vector2.Lerp(self.ropeSegments[i].lastPos, self.ropeSegments[i].pos, timeStacker));
+                    Vector2 normalized = Custom.PerpendicularVector((start - end).normalized);
                     // Width runs from 0.2 to 1.8. At the ends sin(f*pi) is 0, giving 0.2 + 1.6 * 1
-                    // = 1.8. Towards the middle it moves to the stretch value: with num = 0.5 at f
+                    // = 1.8. Towards the middle it moves to the stretch value: with stretch = 0.5 at f
                     // = 0.5, the width is 0.2 + 0.8 = 1.0.
-                    float num3 = 0.2f + 1.6f * Mathf.Lerp(1f, num, Mathf.Pow(Mathf.Abs(Mathf.Sin(f * 3.1415927f)), 0.7f));
-                    Vector2 a = vector - normalized * num3;
-                    Vector2 b = vector2 + normalized * num3;
-                    float num4 = Mathf.Sqrt(Mathf.Pow(a.x - b.x, 2f) + Mathf.Pow(a.y - b.y, 2f));
+                    float width = 0.2f + 1.6f * Mathf.Lerp(1f, stretch, Mathf.Pow(Mathf.Abs(Mathf.Sin(f * Mathf.PI)), 0.7f));
+                    Vector2 a = start - normalized * width;
+                    Vector2 b = end + normalized * width;
+                    float distance = Mathf.Sqrt(Mathf.Pow(a.x - b.x, 2f) + Mathf.Pow(a.y - b.y, 2f));
                     // A zero-length segment normalizes to NaN. Skipping it keeps the running
                     // length total finite.
-                    if (!float.IsNaN(num4))
+                    if (!float.IsNaN(distance))
                     {
-                        num2 += num4;
+                        length += distance;
                     }
                     (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).color = new Color(1f, 0.5f, 0.50196f, 0.65098f);
                     (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4, a - camPos);
-                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 1, vector + normalized * num3 - camPos);
-                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 2, vector2 - normalized * num3 - camPos);
+                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 1, start + normalized * width - camPos);
+                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 2, end - normalized * width - camPos);
                     (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 3, b - camPos);
-                    vector = vector2;
+                    start = end;
                 }
                 // The mesh is updated every frame but is only shown while the tongue is out or
                 // stuck to something.

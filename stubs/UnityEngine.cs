@@ -37,6 +37,8 @@ public struct Color(float r, float g, float b, float a)
 
 public static class Mathf
 {
+    public const float PI = MathF.PI;
+
     public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
 
     public static float Abs(float f) => MathF.Abs(f);
