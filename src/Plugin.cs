@@ -253,45 +253,45 @@ class Plugin : BaseUnityPlugin
             // between the two with timeStacker.
             self.lastStretch = self.stretch;
             self.stretch = self.RopeStretchFac;
-            List<Vector2> list = new List<Vector2>();
+            List<Vector2> points = new List<Vector2>();
             // The rope is walked from its far end towards the player, with the body position added
             // last, so segment fractions go from tip (0) to body (1).
-            for (int num = self.player.tongue.rope.TotalPositions - 1; num > 0; num--)
+            for (int i = self.player.tongue.rope.TotalPositions - 1; i > 0; i--)
             {
-                list.Add(self.player.tongue.rope.GetPosition(num));
+                points.Add(self.player.tongue.rope.GetPosition(i));
             }
-            list.Add(self.player.mainBodyChunk.pos);
-            float num2 = 0f;
-            for (int i = 1; i < list.Count; i++)
+            points.Add(self.player.mainBodyChunk.pos);
+            float total = 0f;
+            for (int i = 1; i < points.Count; i++)
             {
-                num2 += Vector2.Distance(list[i - 1], list[i]);
+                total += Vector2.Distance(points[i - 1], points[i]);
             }
-            float num3 = 0f;
-            for (int j = 0; j < list.Count; j++)
+            float length = 0f;
+            for (int j = 0; j < points.Count; j++)
             {
                 if (j > 0)
                 {
-                    num3 += Vector2.Distance(list[j - 1], list[j]);
+                    length += Vector2.Distance(points[j - 1], points[j]);
                 }
                 // Each point is placed at its share of the total rope length. For points at
                 // distances 0, 3 and 10 along a rope of length 10, the fractions are 0, 0.3 and 1.
-                self.AlignRope(num3 / num2, list[j]);
+                self.AlignRope(length / total, points[j]);
             }
-            for (int num4 = 0; num4 < self.ropeSegments.Length; num4++)
+            for (int i = 0; i < self.ropeSegments.Length; i++)
             {
-                self.ropeSegments[num4].Update();
+                self.ropeSegments[i].Update();
             }
             // Linking starts at index 1 so each segment is constrained against the one before it,
             // after all of them have been updated.
-            for (int num5 = 1; num5 < self.ropeSegments.Length; num5++)
+            for (int i = 1; i < self.ropeSegments.Length; i++)
             {
-                self.ConnectRopeSegments(num5, num5 - 1);
+                self.ConnectRopeSegments(i, i - 1);
             }
             // Bend claims are cleared only after connecting, so next frame's connections start
             // with no segments claimed.
-            for (int num6 = 0; num6 < self.ropeSegments.Length; num6++)
+            for (int i = 0; i < self.ropeSegments.Length; i++)
             {
-                self.ropeSegments[num6].claimedForBend = false;
+                self.ropeSegments[i].claimedForBend = false;
             }
         }
         catch (Exception error)
@@ -330,13 +330,13 @@ class Plugin : BaseUnityPlugin
                 {
                     // Default aim is forward and upward; holding up aims straight up. A fifth of
                     // the current velocity direction is then blended in.
-                    Vector2 vector = new Vector2((float)self.flipDirection, 0.7f).normalized;
+                    Vector2 direction = new Vector2(self.flipDirection, 0.7f).normalized;
                     if (self.input[0].y > 0)
                     {
-                        vector = new Vector2(0f, 1f);
+                        direction = new Vector2(0f, 1f);
                     }
-                    vector = (vector + self.mainBodyChunk.vel.normalized * 0.2f).normalized;
-                    self.tongue.Shoot(vector);
+                    direction = (direction + self.mainBodyChunk.vel.normalized * 0.2f).normalized;
+                    self.tongue.Shoot(direction);
                 }
             }
         }
