@@ -202,13 +202,13 @@ class Plugin : BaseUnityPlugin
                     // The last two segments snap to sprite 9's position plus camPos, so the
                     // tongue's base meets that body sprite instead of trailing the physics rope.
                     end = ((i >= self.ropeSegments.Length - 2) ? new Vector2(sLeaser.sprites[9].x + camPos.x, sLeaser.sprites[9].y + camPos.y) : Vector2.Lerp(self.ropeSegments[i].lastPos, self.ropeSegments[i].pos, timeStacker));
-                    Vector2 normalized = Custom.PerpendicularVector((start - end).normalized);
+                    Vector2 perpendicular = Custom.PerpendicularVector((start - end).normalized);
                     // Width runs from 0.2 to 1.8. At the ends sin(f*pi) is 0, giving 0.2 + 1.6 * 1
                     // = 1.8. Towards the middle it moves to the stretch value: with stretch = 0.5 at f
                     // = 0.5, the width is 0.2 + 0.8 = 1.0.
                     float width = 0.2f + 1.6f * Mathf.Lerp(1f, stretch, Mathf.Pow(Mathf.Abs(Mathf.Sin(f * Mathf.PI)), 0.7f));
-                    Vector2 a = start - normalized * width;
-                    Vector2 b = end + normalized * width;
+                    Vector2 a = start - perpendicular * width;
+                    Vector2 b = end + perpendicular * width;
                     float distance = Mathf.Sqrt(Mathf.Pow(a.x - b.x, 2f) + Mathf.Pow(a.y - b.y, 2f));
                     // A zero-length segment normalizes to NaN. Skipping it keeps the running
                     // length total finite.
@@ -218,8 +218,8 @@ class Plugin : BaseUnityPlugin
                     }
                     (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).color = new Color(1f, 0.5f, 0.50196f, 0.65098f);
                     (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4, a - camPos);
-                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 1, start + normalized * width - camPos);
-                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 2, end - normalized * width - camPos);
+                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 1, start + perpendicular * width - camPos);
+                    (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 2, end - perpendicular * width - camPos);
                     (sLeaser.sprites[sLeaser.sprites.Length - 1] as TriangleMesh).MoveVertice((i - 1) * 4 + 3, b - camPos);
                     start = end;
                 }
